@@ -158,7 +158,7 @@ public class Tile : MonoBehaviour
 
             char_point_text.text = char_point.ToString();
         }
-        if (System.Math.Abs(transform.position.y - grid.GRID_OFFSET_Y + -row * size_y) > 0.01f)
+        if (System.Math.Abs(transform.position.y - (grid.GRID_OFFSET_Y + -row * size_y)) > 0.01f)
         {
             float y = grid.GRID_OFFSET_Y * WordGame.instance.scale + -row * size_y;
             Vector3 pos = new Vector3(transform.position.x, y, 0);

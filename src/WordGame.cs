@@ -146,6 +146,11 @@ public class WordGame : MonoBehaviour
         AudioController.instance.GetComponent<AudioSource>().DOFade(0.2f, 1);
     }
 
+    void Update()
+    {
+        if (Input.GetMouseButtonDown(0)) HandleTouchDown(Input.mousePosition);
+    }
+
     public void InitGame()
     {
         set_heroes_bgs();
@@ -706,9 +711,9 @@ public class WordGame : MonoBehaviour
             // The used tiles are hidden before the grid collapses over the gaps.
             grid.CollapseGrid();
 						damage();
-            // A killing blow skips the turn change, because animate_key has already set who moves
-            // next.
-            if (player_health - score > 0 && bot_health - score > 0) change_turn();
+            // A killing blow (damage leaves that side at 0) skips the turn change, because
+            // animate_key has already set who moves next.
+            if (player_health > 0 && bot_health > 0) change_turn();
         }
         else change_turn();
 
