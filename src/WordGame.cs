@@ -459,13 +459,15 @@ public class WordGame : MonoBehaviour
             time_bar.Value_add  = time_limit;
             time_bar.set_all();
 
-            // When time runs out, whatever is selected is submitted before the turn passes.
+            // When time runs out, whatever is selected is submitted before the turn passes. A
+            // submitted word has already passed it.
             if (time_limit <= 0)
             {
+                GameState turn = turn_state;
                 check_word();
                 reset_temp_values();
                 while (time_bar.transform.GetChild(1).GetComponent<Image>().fillAmount < 0.9f) yield return null;
-                change_turn();
+                if (turn_state == turn) change_turn();
                 time_bar.lerpSpeed  = 0.8f;
             }
 
@@ -711,9 +713,9 @@ public class WordGame : MonoBehaviour
             // The used tiles are hidden before the grid collapses over the gaps.
             grid.CollapseGrid();
 						damage();
-            // A killing blow (damage leaves that side at 0) skips the turn change, because
-            // animate_key has already set who moves next.
-            if (player_health > 0 && bot_health > 0) change_turn();
+            // A killing blow skips the turn change, because animate_key has already set who moves
+            // next.
+            if (player_health - score > 0 && bot_health - score > 0) change_turn();
         }
         else change_turn();
 

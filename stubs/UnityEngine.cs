@@ -175,14 +175,14 @@ namespace UnityEngine
         internal string name;
         internal bool done;
         internal int frame;
-        internal float time;
+        internal double time;
 
         internal void Step()
         {
-            if (done || FrameDriver.frame < frame || Time.time < time) return;
+            if (done || FrameDriver.frame < frame || FrameDriver.clock < time - 1e-6) return;
             if (!body.MoveNext()) { done = true; return; }
             frame = FrameDriver.frame + 1;
-            if (body.Current is WaitForSeconds wait) time = Time.time + wait.seconds;
+            if (body.Current is WaitForSeconds wait) time = FrameDriver.clock + wait.seconds;
         }
     }
 
@@ -231,6 +231,7 @@ namespace UnityEngine
     {
         public const float Step = 1 / 30f;
         internal static int frame;
+        internal static double clock;
         internal static bool loading;
         internal static readonly List<Object> doomed = new List<Object>();
 
@@ -256,7 +257,7 @@ namespace UnityEngine
         {
             frame++;
             Time.deltaTime = seconds;
-            Time.time += seconds;
+            clock += seconds;
             Input.down = Input.pending;
             Input.pending = false;
             foreach (MonoBehaviour b in Behaviours())
@@ -285,7 +286,6 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time;
         public static float deltaTime;
     }
 
