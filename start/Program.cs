@@ -80,7 +80,7 @@ public static class Program
         return true;
     }
 
-    // The scene, the grid ([X] selected, (X) marked for the tutorial, . used), every active text by
+    // The scene, the grid ([X] selected, (X) marked for the tutorial), every active text by
     // its object's name and every active button ("off" when not interactable).
     public static string Show()
     {
@@ -92,7 +92,7 @@ public static class Program
                 for (int column = 0; column < game.grid.COLUMNS; column++)
                 {
                     Tile tile = game.grid.gridTiles[column][row];
-                    string letter = tile.gameObject.activeSelf ? tile.type : ".";
+                    string letter = tile.type;
                     bool marked = tile.transform.GetChild(0).GetComponent<SpriteRenderer>().sortingOrder == 55;
                     screen.Append(tile.selected ? "[" + letter + "]" : marked ? "(" + letter + ")" : " " + letter + " ");
                 }

@@ -61,6 +61,21 @@ public class JobTests
         FrameDriver.Run(8);
     }
 
+    static void PlayerTakesTheThirdKey()
+    {
+        Game.player_keys = 2;
+        Game.bot_health = 3;
+        Spell("cat");
+        Program.Click("check");
+    }
+
+    static void BotTakesTheThirdKey()
+    {
+        Game.bot_keys = 2;
+        Game.player_health = 1;
+        PlayerThenBot();
+    }
+
     static bool Shown(string name) => Object.FindObjectsOfType<Transform>().Any(t => t.name == name);
 
     static string Printed(Action action)
@@ -231,9 +246,7 @@ public class JobTests
     {
         StartMatch();
         PlayerPrefs.SetInt("val", 495);
-        Game.player_keys = 2;
-        Game.bot_health = 3;
-        string printed = Printed(() => { Spell("cat"); Program.Click("check"); });
+        string printed = Printed(PlayerTakesTheThirdKey);
         Assert.True(Shown("winlost_panel"));
         Assert.Equal("You win!", Game.winlost_text.text);
         Assert.Equal(2, PlayerPrefs.GetInt("levelCounter"));
@@ -252,9 +265,7 @@ public class JobTests
     public void MatchLost_DontGiveUpTakesBackTheBotsThirdKeyAndKeepsItsHealth()
     {
         StartMatch();
-        Game.bot_keys = 2;
-        Game.player_health = 1;
-        PlayerThenBot();
+        BotTakesTheThirdKey();
         Assert.True(Shown("dontgiveup_panel"));
         Program.Click("dont_give_up");
         Assert.Equal(2, Game.bot_keys);
@@ -268,9 +279,7 @@ public class JobTests
     {
         StartMatch();
         PlayerPrefs.SetInt("levelCounter", 4);
-        Game.bot_keys = 2;
-        Game.player_health = 1;
-        PlayerThenBot();
+        BotTakesTheThirdKey();
         Program.Click("give_up");
         Assert.Equal("You lost!", Game.winlost_text.text);
         Assert.Equal("New game", Game.cont_new_game_text.text);
@@ -325,10 +334,7 @@ public class JobTests
     public void NextMatch_ContinueAfterAWinStartsTheNextLevel()
     {
         StartMatch();
-        Game.player_keys = 2;
-        Game.bot_health = 3;
-        Spell("cat");
-        Program.Click("check");
+        PlayerTakesTheThirdKey();
         Program.Click("continue");
         Assert.Equal(2, Game.levelCounter);
         Assert.Equal(110, Game.bot_health);
