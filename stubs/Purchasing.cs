@@ -25,7 +25,7 @@ namespace UnityEngine.Purchasing
     public enum ProductType { Consumable }
     public enum InitializationFailureReason { PurchasingUnavailable }
     public enum PurchaseFailureReason { PaymentDeclined }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
     public static class GooglePlay { public const string Name = "GooglePlay"; }
 
