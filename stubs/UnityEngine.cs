@@ -30,7 +30,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             var map = new Dictionary<Object, Object>();
-            GameObject copy = Copy((GameObject)(Object)original, map);
+            GameObject copy = Copy((GameObject)(Object)original, null, map);
             foreach (Object c in map.Values)
                 for (Type t = c.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -39,9 +39,10 @@ namespace UnityEngine
             return (T)(Object)copy;
         }
 
-        static GameObject Copy(GameObject source, Dictionary<Object, Object> map)
+        static GameObject Copy(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
             var copy = new GameObject(source.name) { tag = source.tag, activeSelf = source.activeSelf };
+            copy.transform.SetParent(parent);
             copy.transform.localPosition = source.transform.localPosition;
             copy.transform.localScale = source.transform.localScale;
             map[source] = copy;
@@ -54,7 +55,7 @@ namespace UnityEngine
                 copy.components.Add(clone);
                 map[c] = clone;
             }
-            foreach (Transform child in source.transform.children) Copy(child.gameObject, map).transform.SetParent(copy.transform);
+            foreach (Transform child in source.transform.children) Copy(child.gameObject, copy.transform, map);
             return copy;
         }
 
