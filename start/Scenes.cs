@@ -106,8 +106,9 @@ public static class Scenes
     static GameObject LetterPanel(string name, string letters, string culture, WordGame game)
     {
         GameObject panel = Make(name, null, false);
+        var casing = new System.Globalization.CultureInfo(culture);
         foreach (char letter in letters)
-            Button(letter.ToString().ToUpper(new System.Globalization.CultureInfo(culture)), panel.transform, () =>
+            Button(letter.ToString().ToUpper(casing), panel.transform, () =>
             {
                 game.extra_letter = letter;
                 game.enter_letter();

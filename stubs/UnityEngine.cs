@@ -260,11 +260,13 @@ namespace UnityEngine
             clock += seconds;
             Input.down = Input.pending;
             Input.pending = false;
-            foreach (MonoBehaviour b in Behaviours())
+            // What this frame creates starts on the next one.
+            List<MonoBehaviour> behaviours = Behaviours();
+            foreach (MonoBehaviour b in behaviours)
                 if (b.awoken && !b.started && !b.destroyed && b.gameObject.activeInHierarchy) { b.started = true; b.Send("Start"); }
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in behaviours)
                 if (b.started && !b.destroyed && b.gameObject.activeInHierarchy) b.Send("Update");
-            foreach (MonoBehaviour b in Behaviours()) b.StepRoutines();
+            foreach (MonoBehaviour b in behaviours) b.StepRoutines();
             DG.Tweening.DOTween.Update(seconds);
             Input.down = false;
             foreach (Object o in doomed.ToList()) o.DestroyNow();
