@@ -160,7 +160,7 @@ public class Tile : MonoBehaviour
         }
         if (System.Math.Abs(transform.position.y - (grid.GRID_OFFSET_Y + -row * size_y)) > 0.01f)
         {
-            float y = grid.GRID_OFFSET_Y * WordGame.instance.scale + -row * size_y;
+            float y = grid.GRID_OFFSET_Y + -row * size_y;
             Vector3 pos = new Vector3(transform.position.x, y, 0);
             
       transform.DOMove(pos, WordGame.instance.speed);

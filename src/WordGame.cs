@@ -557,10 +557,10 @@ public class WordGame : MonoBehaviour
 			player_bar.Value = 0;
 			player_bar.set_all();
 
-			// Overwrites the stored bot maximum from levelCounter on every refresh, so in duel
-			// mode the bot bar's maximum does not match its health.
+			// Overwrites the stored bot maximum from levelCounter on every refresh. In duel mode the
+			// bot starts from the player's maximum, so its bar takes that maximum instead.
 			PlayerPrefs.SetInt("bot_health", 90 + levelCounter * 10);
-			bot_bar.MaxValue = PlayerPrefs.GetInt("bot_health", 100);
+			bot_bar.MaxValue = PlayerPrefs.GetInt("duel", 0) == 1 ? PlayerPrefs.GetInt("player_health", 100) : PlayerPrefs.GetInt("bot_health", 100);
       bot_bar.Value_add = bot_health;
 			bot_health_text.text = bot_health.ToString();
       bot_bar.Value = 0;
@@ -715,7 +715,7 @@ public class WordGame : MonoBehaviour
 						damage();
             // A killing blow skips the turn change, because animate_key has already set who moves
             // next.
-            if (player_health - score > 0 && bot_health - score > 0) change_turn();
+            if (player_health > 0 && bot_health > 0) change_turn();
         }
         else change_turn();
 

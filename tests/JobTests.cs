@@ -118,6 +118,16 @@ public class JobTests
         Assert.True(Game.player_bar.transform.GetChild(1).GetComponent<Image>().fillAmount > 0.85f);
         Assert.Equal("57", Game.time_text.text);
         Assert.Equal(WordGame.GameState.PlayerTurn, Game.turn_state);
+        // On a wider screen the tiles still fall to the cells that taps are matched against.
+        Screen.width = 1440;
+        try
+        {
+            Open("Menu");
+            StartMatch();
+            FrameDriver.Run(3);
+            Assert.All(Game.grid.gridTiles.SelectMany(column => column), tile => Assert.Equal(Game.tile_positions[tile.column][tile.row].y, tile.transform.position.y, 3));
+        }
+        finally { Screen.width = 1080; }
     }
 
     [Fact]
