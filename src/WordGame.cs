@@ -558,9 +558,9 @@ public class WordGame : MonoBehaviour
 			player_bar.set_all();
 
 			// Overwrites the stored bot maximum from levelCounter on every refresh. In duel mode the
-			// bot starts from the player's maximum, so its bar takes that maximum instead.
+			// bot starts from the player's maximum, so its bar takes the player bar's maximum instead.
 			PlayerPrefs.SetInt("bot_health", 90 + levelCounter * 10);
-			bot_bar.MaxValue = PlayerPrefs.GetInt("duel", 0) == 1 ? PlayerPrefs.GetInt("player_health", 100) : PlayerPrefs.GetInt("bot_health", 100);
+			bot_bar.MaxValue = PlayerPrefs.GetInt("duel", 0) == 1 ? player_bar.MaxValue : PlayerPrefs.GetInt("bot_health", 100);
       bot_bar.Value_add = bot_health;
 			bot_health_text.text = bot_health.ToString();
       bot_bar.Value = 0;
