@@ -23,10 +23,10 @@ public static class SaveLoad
        
         // SurrogateSelector için gerekli 3 adım
         SurrogateSelector surrogateSelector = new SurrogateSelector();
-        WordBoxSerializationSurrogate vector3SS = new WordBoxSerializationSurrogate();
+        WordBoxSerializationSurrogate wordBoxSS = new WordBoxSerializationSurrogate();
         surrogateSelector.AddSurrogate(typeof(WordBox),
             new StreamingContext(StreamingContextStates.All),
-            vector3SS);
+            wordBoxSS);
 
         // Surrogate'ı kullanmasını söyleyeceğimiz yer
         bf.SurrogateSelector = surrogateSelector;
@@ -48,10 +48,10 @@ public static class SaveLoad
 
                 // Deserialize için 3 adım
                 SurrogateSelector surrogateSelector = new SurrogateSelector();
-                WordBoxSerializationSurrogate vector3SS = new WordBoxSerializationSurrogate();
+                WordBoxSerializationSurrogate wordBoxSS = new WordBoxSerializationSurrogate();
                 surrogateSelector.AddSurrogate(typeof(WordBox),
                     new StreamingContext(StreamingContextStates.All),
-                    vector3SS);
+                    wordBoxSS);
 
                 // Surrogate'ı kullanmasını söyleyeceğimiz yer
                 bf.SurrogateSelector = surrogateSelector;
@@ -79,10 +79,10 @@ public static class SaveLoad
 
                 // Deserialize için 3 adım
                 SurrogateSelector surrogateSelector = new SurrogateSelector();
-                WordBoxSerializationSurrogate vector3SS = new WordBoxSerializationSurrogate();
+                WordBoxSerializationSurrogate wordBoxSS = new WordBoxSerializationSurrogate();
                 surrogateSelector.AddSurrogate(typeof(WordBox),
                     new StreamingContext(StreamingContextStates.All),
-                    vector3SS);
+                    wordBoxSS);
 
                 // Surrogate'ı kullanmasını söyleyeceğimiz yer
                 bf.SurrogateSelector = surrogateSelector;
