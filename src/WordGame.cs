@@ -123,7 +123,7 @@ public class WordGame : MonoBehaviour
             // wider 3:4 screen gives 0.75/0.5625 = 1.333, folded to 0.75, so scale never exceeds
             // 1.
             float aspect = 9f / 16f;
-            float ratio = (float)Screen.width / (float)Screen.height;
+            float ratio = (float)Screen.width / Screen.height;
             scale = ratio / aspect;
             if (scale > 1) scale = 1 / scale;
         }
@@ -177,8 +177,6 @@ public class WordGame : MonoBehaviour
     {
         PopUps.instance.Load();
 
-        var isContinue = PlayerPrefs.GetInt("savedGame", 0);
-
         deactivate_jokers();
         activate_jokers();
     }
@@ -225,7 +223,7 @@ public class WordGame : MonoBehaviour
         }
         else if (winner == Winner.Bot)
         {
-            Transform key_t = bot_key_object.GetChild(bot_keys).transform;
+            Transform key_t = bot_key_object.GetChild(bot_keys);
             key_t.GetComponent<Image>().sprite = Resources.Load<Sprite>("key_unlocked");
             zooming_key(key_t);
 
@@ -707,8 +705,7 @@ public class WordGame : MonoBehaviour
         {
 						for (int i = 0; i < selectedTiles.Count; i++)
             {
-								Tile tempTile = selectedTiles[i];
-								tempTile.gameObject.SetActive(false);
+								selectedTiles[i].gameObject.SetActive(false);
 						}
             // The used tiles are hidden before the grid collapses over the gaps.
             grid.CollapseGrid();
@@ -781,7 +778,6 @@ public class WordGame : MonoBehaviour
 
         Tile tile           = null;
         Vector3 tempVec;
-        Vector3 closestTileVec  = Vector3.zero;
         float minDistance       = float.MaxValue;
         for (int i = 0; i < tile_positions.Count; i++)
         {
@@ -794,7 +790,6 @@ public class WordGame : MonoBehaviour
                 {
                     minDistance     = (touchPos - tempVec).magnitude;
                     tile            = grid.gridTiles[i][j];
-                    closestTileVec  = tempVec;
                 }
             }
         }
