@@ -189,10 +189,10 @@ public class WordGame : MonoBehaviour
 
     public void cancel_tutorial() { tutorial.panel_off(); }
 
-    void zooming_key(Transform go)
+    void zooming_key(Transform key)
     {
         Sequence key_sequence = DOTween.Sequence();
-        key_sequence.Append(go.DOScale(1.2f, 0.5f)).Append(go.DOScale(1.0f, 0.5f));
+        key_sequence.Append(key.DOScale(1.2f, 0.5f)).Append(key.DOScale(1.0f, 0.5f));
         key_sequence.SetLoops(2);
         key_sequence.Play();
     }
