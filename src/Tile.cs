@@ -158,9 +158,9 @@ public class Tile : MonoBehaviour
 
             char_point_text.text = char_point.ToString();
         }
-        if (System.Math.Abs(transform.position.y - (grid.GRID_OFFSET_Y + -row * size_y)) > 0.01f)
+        float y = grid.GRID_OFFSET_Y + -row * size_y;
+        if (System.Math.Abs(transform.position.y - y) > 0.01f)
         {
-            float y = grid.GRID_OFFSET_Y + -row * size_y;
             Vector3 pos = new Vector3(transform.position.x, y, 0);
             
       transform.DOMove(pos, WordGame.instance.speed);
